@@ -99,7 +99,7 @@ public static class Scenes
 {
     public static void Register()
     {
-        Engine.Register("MainScene", Main);
+        Engine.Register("MainScene", MainScene);
         for (int i = 1; i <= 5; i++)
         {
             int n = i;
@@ -145,7 +145,7 @@ public static class Scenes
         return g;
     }
 
-    public static void Main()
+    public static void MainScene()
     {
         var player = Obj("Player");
         player.AddComponent<Rigidbody2D>().freezeRotation = true;
