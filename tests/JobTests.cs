@@ -34,6 +34,16 @@ public class JobTests
 
     static float[] Limits() => Player.GetComponentsInChildren<HingeJoint2D>().Select(j => j.limits.max).Distinct().ToArray();
 
+    /// <summary>The scene stays for the first frames, and the given scene has loaded after the rest.</summary>
+    static void LoadsAfter(int frames, int more, string scene)
+    {
+        var now = Engine.Scene;
+        Run($"wait {frames}");
+        Assert.Equal(now, Engine.Scene);
+        Run($"wait {more}");
+        Assert.Equal(scene, Engine.Scene);
+    }
+
     int Count(string line) => output.ToString().Split('\n').Count(l => l.TrimEnd() == line);
 
     [Fact]
@@ -124,10 +134,7 @@ public class JobTests
         Assert.All(Player.GetComponentsInChildren<Rigidbody2D>().Skip(1), b => Assert.True(b.isKinematic));
         Assert.Equal(new[] { 30f }, Limits());
 
-        Run("wait 130");
-        Assert.Equal("MainScene", Engine.Scene);
-        Run("wait 2");
-        Assert.Equal("GameOver1", Engine.Scene);
+        LoadsAfter(130, 2, "GameOver1");
     }
 
     [Fact]
@@ -145,10 +152,7 @@ public class JobTests
         Assert.Equal(0f, body.localPosition.y, 3);
         Assert.Equal(y - 0.2f - 0.1f * 13 * Host.FrameTime, Player.transform.position.y, 3);
 
-        Run("wait 620");
-        Assert.Equal("MainScene", Engine.Scene);
-        Run("wait 40");
-        Assert.Equal("GameOver2", Engine.Scene);
+        LoadsAfter(620, 40, "GameOver2");
     }
 
     [Fact]
@@ -182,10 +186,7 @@ public class JobTests
         Run("left 5");
         Assert.Equal(v, body.velocity);
 
-        Run("wait 480");
-        Assert.Equal("MainScene", Engine.Scene);
-        Run("wait 30");
-        Assert.Equal("GameOver1", Engine.Scene);
+        LoadsAfter(480, 30, "GameOver1");
     }
 
     [Fact]
@@ -224,10 +225,7 @@ public class JobTests
         Run("jump", "wait 25");
         Assert.Equal(0.5f, sprite.color.a, 3);
         Assert.Equal(0.5f, text.color.a, 3);
-        Run("wait 220");
-        Assert.Equal("GameOver3", Engine.Scene);
-        Run("wait 10");
-        Assert.Equal("MainScene", Engine.Scene);
+        LoadsAfter(220, 10, "MainScene");
     }
 
     [Fact]
