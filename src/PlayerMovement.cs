@@ -177,7 +177,7 @@ public class PlayerMovement : MonoBehaviour
         }
 
         // The stone check keeps the body sliding on its own velocity after the knock-back instead
-        // of being zeroed.
+        // of being zeroed; a stoned body does not count as running.
         if (Mathf.Abs(input.x) < 0.01 && IsStone == false)
         {
             IsRunning = false;
@@ -185,7 +185,7 @@ public class PlayerMovement : MonoBehaviour
         }
         else
         {
-            IsRunning = true;
+            IsRunning = IsStone == false;
         }
 
         if (IsHookDead)

@@ -185,8 +185,10 @@ public class JobTests
         var v = body.velocity;
         Run("left 5");
         Assert.Equal(v, body.velocity);
+        Assert.False(Player.IsRunning);
 
         LoadsAfter(480, 30, "GameOver1");
+        Assert.Equal(0, Count("[sound] se_footstep"));
     }
 
     [Fact]
