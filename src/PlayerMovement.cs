@@ -108,7 +108,7 @@ public class PlayerMovement : MonoBehaviour
         // input.
         if(IsDead == true || IsStone == true)
         {
-            input = new Vector2(0, 0);
+            input = Vector2.zero;
         }
 
         if (IsBuried)
@@ -262,11 +262,10 @@ public class PlayerMovement : MonoBehaviour
         }
 
         // 目標の速度
-        var v = new Vector2(0, 0) + input * Speed;
+        var v = input * Speed;
 
         // 最大速度はMaxSpeed
-        var _velocity = new Vector2(Mathf.Clamp(v.x, -MaxSpeed, MaxSpeed), rigidbody.velocity.y);
-        rigidbody.velocity = _velocity;
+        rigidbody.velocity = new Vector2(Mathf.Clamp(v.x, -MaxSpeed, MaxSpeed), rigidbody.velocity.y);
     }
 
     void OnTriggerEnter2D(Collider2D collision)
