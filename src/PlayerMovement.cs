@@ -79,7 +79,7 @@ public class PlayerMovement : MonoBehaviour
     Vector2 input;
 
     Transform hook_transform;
-    float hook_time;
+    float dead_time;
     float nuka_y_start;
     float stone_time;
 
@@ -194,8 +194,8 @@ public class PlayerMovement : MonoBehaviour
             // hit.
             transform.position = hook_transform.position + hook_offset;
 
-            hook_time += Time.deltaTime;
-            if(hook_time > 3.0f)
+            dead_time += Time.deltaTime;
+            if(dead_time > 3.0f)
             {
                 Debug.Log("シーン遷移：Hook");
                 SceneManager.LoadScene("GameOver1");
@@ -217,9 +217,9 @@ public class PlayerMovement : MonoBehaviour
         if (IsGuillotineDead)
         {
             // ちょっと待つ
-            hook_time += Time.deltaTime;
+            dead_time += Time.deltaTime;
 
-            if (hook_time > 3.0f)
+            if (dead_time > 3.0f)
             {
                 Debug.Log("SceneTransition : Guillotine");
                 // Random.Range with ints excludes the upper bound, so r is 0, 1 or 2, giving each
