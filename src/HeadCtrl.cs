@@ -13,11 +13,11 @@ public class HeadCtrl : MonoBehaviour
 
     public void HookDead()
     {
-        foreach(var j in _rigidBodyList)
+        foreach(var body in _rigidBodyList)
         {
             // Kinematic bodies ignore gravity and joint forces, so the head parts stop where they
             // are while the body follows the hook.
-            j.isKinematic = true;
+            body.isKinematic = true;
         }
     }
 
