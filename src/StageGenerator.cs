@@ -19,7 +19,7 @@ public class StageGenerator : MonoBehaviour
     {
         // スタートブロック生成
         var tmp = GameObject.Instantiate(StartStageBlock);
-        tmp.transform.position = new Vector3(0, 0, 0);
+        tmp.transform.position = Vector3.zero;
 
         // Blocks are laid end to end from x=0: widths 10 and 8 put the next at 10, then the goal
         // at 18.
